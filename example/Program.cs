@@ -1,0 +1,4 @@
+using serekRafek;
+using UnityEngine;
+
+new GameObject("BepInEx").AddComponent<Plugin>();
