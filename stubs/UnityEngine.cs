@@ -226,6 +226,8 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
+        private string[] lines;
+
         public static AssetBundle LoadFromFile(string path)
         {
             if (!File.Exists(path))
@@ -233,12 +235,38 @@ namespace UnityEngine
                 Debug.LogError($"Unable to open archive file: {path}");
                 return null;
             }
-            return new AssetBundle();
+            return new AssetBundle { lines = File.ReadAllLines(path) };
         }
 
         public T LoadAsset<T>(string name) where T : Object
         {
-            return null;
+            return LoadAsset(name) as T;
+        }
+
+        private Object LoadAsset(string name)
+        {
+            string[] parts = lines.Where(line => !line.StartsWith("#")).Select(line => line.Split(' ')).FirstOrDefault(asset => asset[0].Equals(name, StringComparison.OrdinalIgnoreCase));
+            if (parts == null)
+            {
+                return null;
+            }
+            Type[] types = parts[1].Split(',').Select(typeName => AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(typeName)).First(type => type != null)).ToArray();
+            Object loaded = typeof(Component).IsAssignableFrom(types[0]) ? new GameObject() : (Object)Activator.CreateInstance(types[0]);
+            loaded.name = Path.GetFileNameWithoutExtension(parts[0]);
+            IEnumerable<Object> targets = new[] { loaded };
+            if (loaded is GameObject prefab)
+            {
+                targets = types.Where(type => typeof(Component).IsAssignableFrom(type)).Select(prefab.AddComponent).ToArray();
+            }
+            foreach (string[] setting in parts.Skip(2).Select(field => field.Split('=')))
+            {
+                foreach (Object target in targets)
+                {
+                    FieldInfo field = target.GetType().GetField(setting[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    field?.SetValue(target, typeof(Object).IsAssignableFrom(field.FieldType) ? LoadAsset(setting[1]) : Convert.ChangeType(setting[1], field.FieldType));
+                }
+            }
+            return loaded;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using LethalLib.Modules;
 using serekRafek;
 using UnityEngine;
@@ -43,12 +44,34 @@ public class PluginTests
     }
 
     [Fact]
-    public void MissingBundleIsLoggedAndNothingRegistered()
+    public void AwakeRegistersTheTwentyScrapItems()
     {
-        string log = Load(null);
+        string log = Load(File.ReadAllText(bundlePath));
 
-        Assert.Contains("[ERROR] Failed to load AssetBundle from path", log);
+        Assert.Contains("[SUCCESS] Registered item: Cíčka (Worth: 20 - 45, Rarity: 80)", log);
+        Assert.Contains("ALL CUSTOM SCRAP LOADED AND REGISTERED", log);
+        Assert.Equal(20, Items.scrapItems.Count);
+        Assert.All(Items.scrapItems, scrap => Assert.True(scrap.item.isScrap && scrap.levelTypes == Levels.LevelTypes.All));
+        Assert.Equal(Items.scrapItems.Select(scrap => scrap.item.spawnPrefab), NetworkPrefabs.prefabs);
+        ScrapItem t3 = Items.scrapItems.Single(scrap => scrap.item.itemName == "T3");
+        Assert.Equal((90, 80, 160), (t3.rarity, t3.item.minValue, t3.item.maxValue));
+    }
+
+    [Fact]
+    public void MissingPiecesAreLoggedAndSkipped()
+    {
+        Assert.Contains("[ERROR] Failed to load AssetBundle from path", Load(null));
         Assert.Empty(Items.scrapItems);
-        Assert.Empty(NetworkPrefabs.prefabs);
+
+        string log = Load(File.ReadAllText(bundlePath)
+            .Replace("assets/serek/BongItem.asset", "assets/serek/Gone.asset")
+            .Replace("assets/serek/Twingo.prefab", "assets/serek/Gone.prefab")
+            .Replace("assets/serek/Jager.prefab GrabbableObject", "assets/serek/Jager.prefab UnityEngine.AudioSource"));
+
+        Assert.Contains("Failed to load Item ScriptableObject: assets/serek/BongItem.asset", log);
+        Assert.Contains("Failed to load GameObject Prefab: assets/serek/Twingo.prefab", log);
+        Assert.Contains("Prefab for 'Jager' is missing a GrabbableObject component", log);
+        Assert.Equal(17, Items.scrapItems.Count);
+        Assert.Equal(17, NetworkPrefabs.prefabs.Count);
     }
 }
