@@ -8,7 +8,6 @@ namespace LethalLib.Modules
     {
         public enum LevelTypes
         {
-            None,
             All
         }
     }

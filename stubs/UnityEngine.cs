@@ -205,11 +205,11 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public List<AudioClip> played = new List<AudioClip>();
+        public AudioClip lastPlayed;
 
         public void PlayOneShot(AudioClip clip)
         {
-            played.Add(clip);
+            lastPlayed = clip;
         }
     }
 

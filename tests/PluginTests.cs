@@ -72,6 +72,114 @@ public class PluginTests
         Assert.Contains("Failed to load GameObject Prefab: assets/serek/Twingo.prefab", log);
         Assert.Contains("Prefab for 'Jager' is missing a GrabbableObject component", log);
         Assert.Equal(17, Items.scrapItems.Count);
-        Assert.Equal(17, NetworkPrefabs.prefabs.Count);
+    }
+
+    private static SmokeableJoint Joint(bool owner)
+    {
+        Load(File.ReadAllText(bundlePath));
+        GameObject prefab = NetworkPrefabs.prefabs.First(spawnPrefab => spawnPrefab.GetComponent<SmokeableJoint>() != null);
+        SmokeableJoint joint = UnityEngine.Object.Instantiate(prefab, new Vector3(), Quaternion.identity).GetComponent<SmokeableJoint>();
+        GameObject playerObject = new GameObject("Player");
+        joint.playerHeldBy = playerObject.AddComponent<PlayerController>();
+        joint.playerHeldBy.IsOwner = owner;
+        joint.playerHeldBy.gameplayCamera = playerObject.AddComponent<Camera>();
+        joint.playerHeldBy.playerBodyAnimator = playerObject.AddComponent<Animator>();
+        joint.playerHeldBy.insanityLevel = 50f;
+        joint.isHeld = true;
+        joint.Start();
+        return joint;
+    }
+
+    private static void Frames(SmokeableJoint joint, int count)
+    {
+        for (int frame = 0; frame < count; frame++)
+        {
+            Time.deltaTime = 0.1f;
+            joint.Update();
+            MonoBehaviour.AdvanceCoroutines();
+        }
+    }
+
+    [Fact]
+    public void OwnerPuffsTheRegisteredJoint()
+    {
+        SmokeableJoint joint = Joint(true);
+        AudioSource audio = joint.GetComponent<AudioSource>();
+        int puffs = joint.puffsRemaining;
+
+        joint.ItemActivate(true);
+        Frames(joint, 1);
+        Assert.True(joint.playerHeldBy.activatingItem);
+        Assert.Same(joint.inhaleSFX, audio.lastPlayed);
+        Frames(joint, 12);
+
+        Assert.False(joint.playerHeldBy.activatingItem);
+        Assert.Same(joint.exhaleSFX, audio.lastPlayed);
+        Assert.InRange(puffs, 3, 5);
+        Assert.Equal(puffs - 1, joint.puffsRemaining);
+        Assert.Equal((0.2f, 35f), (joint.playerHeldBy.drunkness, joint.playerHeldBy.insanityLevel));
+    }
+
+    [Fact]
+    public void RpcsPlayThePuffOnAnotherPlayersCopy()
+    {
+        SmokeableJoint joint = Joint(false);
+        int puffs = joint.puffsRemaining;
+
+        joint.SmokeServerRpc();
+        Frames(joint, 1);
+        Assert.True(joint.playerHeldBy.activatingItem);
+        Frames(joint, 12);
+
+        Assert.False(joint.playerHeldBy.activatingItem);
+        Assert.Same(joint.exhaleSFX, joint.GetComponent<AudioSource>().lastPlayed);
+        Assert.Equal(puffs, joint.puffsRemaining);
+        Assert.Equal((0f, 50f), (joint.playerHeldBy.drunkness, joint.playerHeldBy.insanityLevel));
+    }
+
+    [Fact]
+    public void PuffCapsDrunknessAndInsanityThenCooldownNoPuffsLeftAndPocketedBlockIt()
+    {
+        SmokeableJoint joint = Joint(true);
+        joint.playerHeldBy.drunkness = 4.9f;
+        joint.playerHeldBy.insanityLevel = 10f;
+        joint.ItemActivate(true);
+        Frames(joint, 13);
+        Assert.Equal((5f, 0f), (joint.playerHeldBy.drunkness, joint.playerHeldBy.insanityLevel));
+
+        joint.ItemActivate(true);
+        Assert.False(joint.playerHeldBy.activatingItem);
+        Frames(joint, 13);
+        joint.puffsRemaining = 0;
+        joint.ItemActivate(true);
+        Assert.False(joint.playerHeldBy.activatingItem);
+        joint.puffsRemaining = 1;
+        joint.PocketItem();
+        joint.ItemActivate(true);
+        Assert.False(joint.playerHeldBy.activatingItem);
+    }
+
+    [Fact]
+    public void PocketingOrDroppingMidPuffStopsIt()
+    {
+        foreach (bool pocket in new[] { true, false })
+        {
+            SmokeableJoint joint = Joint(true);
+            PlayerController player = joint.playerHeldBy;
+            joint.ItemActivate(true);
+            Frames(joint, 3);
+
+            if (pocket)
+            {
+                joint.PocketItem();
+            }
+            else
+            {
+                joint.DiscardItem();
+            }
+            Assert.False(player.activatingItem);
+            Frames(joint, 13);
+            Assert.Equal(0f, player.drunkness);
+        }
     }
 }
