@@ -251,13 +251,11 @@ namespace UnityEngine
                 return null;
             }
             Type[] types = parts[1].Split(',').Select(typeName => AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(typeName)).First(type => type != null)).ToArray();
-            Object loaded = typeof(Component).IsAssignableFrom(types[0]) ? new GameObject() : (Object)Activator.CreateInstance(types[0]);
+            bool isPrefab = typeof(Component).IsAssignableFrom(types[0]);
+            GameObject prefab = new GameObject();
+            Object loaded = isPrefab ? prefab : (Object)Activator.CreateInstance(types[0]);
             loaded.name = Path.GetFileNameWithoutExtension(parts[0]);
-            IEnumerable<Object> targets = new[] { loaded };
-            if (loaded is GameObject prefab)
-            {
-                targets = types.Where(type => typeof(Component).IsAssignableFrom(type)).Select(prefab.AddComponent).ToArray();
-            }
+            Object[] targets = isPrefab ? types.Select(prefab.AddComponent).ToArray() : new[] { loaded };
             foreach (string[] setting in parts.Skip(2).Select(field => field.Split('=')))
             {
                 foreach (Object target in targets)
