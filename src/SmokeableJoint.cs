@@ -88,12 +88,13 @@ namespace serekRafek
         [ServerRpc(RequireOwnership = false)]
         public void SmokeServerRpc()
         {
-            SmokeClientRpc();
+            SmokeClientRpc(puffsRemaining);
         }
 
         [ClientRpc]
-        public void SmokeClientRpc()
+        public void SmokeClientRpc(int puffs)
         {
+            puffsRemaining = puffs;
             if (playerHeldBy != null && !playerHeldBy.IsOwner)
             {
                 if (smokeCoroutine != null) StopCoroutine(smokeCoroutine);
@@ -169,9 +170,9 @@ namespace serekRafek
                 {
                     playerHeldBy.insanityLevel = Mathf.Max(playerHeldBy.insanityLevel - 15f, 0f);
                 }
-
-                puffsRemaining--;
             }
+
+            puffsRemaining--;
         }
     }
 }

@@ -133,8 +133,11 @@ public class PluginTests
 
         Assert.False(joint.playerHeldBy.activatingItem);
         Assert.Same(joint.exhaleSFX, joint.GetComponent<AudioSource>().lastPlayed);
-        Assert.Equal(puffs, joint.puffsRemaining);
+        Assert.Equal(puffs - 1, joint.puffsRemaining);
         Assert.Equal((0f, 50f), (joint.playerHeldBy.drunkness, joint.playerHeldBy.insanityLevel));
+        joint.SmokeClientRpc(9);
+        Frames(joint, 13);
+        Assert.Equal(8, joint.puffsRemaining);
     }
 
     [Fact]
