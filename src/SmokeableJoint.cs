@@ -163,8 +163,7 @@ namespace serekRafek
 
             if (playerHeldBy != null && playerHeldBy.IsOwner)
             {
-                float currentDrunk = playerHeldBy.drunkness;
-                playerHeldBy.drunkness = Mathf.Clamp(currentDrunk + 0.2f, 0f, 5f);
+                playerHeldBy.drunkness = Mathf.Clamp(playerHeldBy.drunkness + 0.2f, 0f, 5f);
 
                 if (playerHeldBy.insanityLevel > 0)
                 {
