@@ -58,13 +58,13 @@ namespace serekRafek
         {
             instance = this;
 
-            string assetDir = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), ASSET_BUNDLE_FILENAME);
+            string bundlePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), ASSET_BUNDLE_FILENAME);
 
-            AssetBundle bundle = AssetBundle.LoadFromFile(assetDir);
+            AssetBundle bundle = AssetBundle.LoadFromFile(bundlePath);
 
             if (bundle == null)
             {
-                mls.LogError($"[ERROR] Failed to load AssetBundle from path: {assetDir}. Check that the file exists next to your DLL.");
+                mls.LogError($"[ERROR] Failed to load AssetBundle from path: {bundlePath}. Check that the file exists next to your DLL.");
                 return;
             }
             mls.LogInfo("AssetBundle loaded successfully.");
